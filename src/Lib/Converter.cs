@@ -64,8 +64,9 @@ namespace Lib {
 			if ( value == null )
 				return false;
 			// Decimal forms are tried before binary and hex, so "101" is 101 and "1e5" is 100000.
-			// Only text that no double parse accepts reaches the binary and hex attempts.
-			if ( Double.TryParse(value, out result) )
+			// Only text that no double parse accepts reaches the binary and hex attempts. The
+			// culture's group separator is not allowed here, so it is tried as the decimal mark below.
+			if ( Double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out result) )
 				return true;
 			// если с точкой не получилось, то пробуем заменить её на разделитель по умолчанию
 			char separator = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];

@@ -38,9 +38,9 @@ namespace UNPXeditor {
 
             if (e.Args.Length > 0) {
                 string pathToOpen = e.Args[0];
-                // Relative paths resolve against the program folder, not the current directory.
+                // Relative paths resolve against the current directory.
                 if (!System.IO.Path.IsPathRooted(pathToOpen))
-                    pathToOpen = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, pathToOpen));
+                    pathToOpen = System.IO.Path.GetFullPath(System.IO.Path.Combine(Environment.CurrentDirectory, pathToOpen));
                 (MainWindow as MainWindow).LoadFileAsync(pathToOpen);
             }
         }

@@ -110,9 +110,9 @@ namespace UNPXeditor {
 				Filter = "Settings files (*.unpx)|*.unpx"
 			};
 			if ( dialog.ShowDialog(this) == true ) {
-				// From here on, Save writes to the chosen file.
-				FilePath = dialog.FileName;
 				if ( UnpxDoc.Save(dialog.FileName) ) {
+					// From here on, Save writes to the chosen file.
+					FilePath = dialog.FileName;
 					textStatus.Text = "";
 					Title = FilePath + " - " + App.Title;
 				} else {

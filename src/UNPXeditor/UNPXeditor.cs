@@ -132,19 +132,19 @@ namespace UNPXeditor
                         // Every parameter gets the same groups enum, looked up by the id found in
                         // the first pass.
                         unpxParam.GroupsEnum = textBase.GetEnumByID(groupsEnumID);
-                        if (unpxParam.Units.Equals(@"root", StringComparison.CurrentCultureIgnoreCase))
+                        if (String.Equals(unpxParam.Units, @"root", StringComparison.CurrentCultureIgnoreCase))
                         {
                             tstUnits[0] = 1;
                         }
-                        if (unpxParam.Units.Equals(@"enumeration", StringComparison.CurrentCultureIgnoreCase))
+                        if (String.Equals(unpxParam.Units, @"enumeration", StringComparison.CurrentCultureIgnoreCase))
                         {
                             tstUnits[1] = 1;
                         }
-                        if (unpxParam.Units.Equals(@"decimal", StringComparison.CurrentCultureIgnoreCase))
+                        if (String.Equals(unpxParam.Units, @"decimal", StringComparison.CurrentCultureIgnoreCase))
                         {
                             tstUnits[2] = 1;
                         }
-                        if (unpxParam.Units.Equals(@"binary", StringComparison.CurrentCultureIgnoreCase))
+                        if (String.Equals(unpxParam.Units, @"binary", StringComparison.CurrentCultureIgnoreCase))
                         {
                             tstUnits[3] = 1;
                         }
@@ -612,9 +612,10 @@ namespace UNPXeditor
                         double dval;
                         if (Converter.TryStringToDouble(value, out dval))
                         {
-                            // Convert.ToInt32 rounds halves to even, so with a scale of 1 "2.5"
-                            // stores 2 and "3.5" stores 4.
-                            RawValue = Convert.ToInt32(dval / valueK);
+                            // Convert rounds halves to even, so with a scale of 1 "2.5" stores 2
+                            // and "3.5" stores 4. An unsigned 32-bit value above Int32.MaxValue
+                            // keeps its bit pattern.
+                            RawValue = (FormatSpec.ValueType == ValueType.UINT32 || FormatSpec.ValueType == ValueType.IQ_U32) ? (int)Convert.ToInt64(dval / valueK) : Convert.ToInt32(dval / valueK);
                             return;
                         }
                     }
@@ -698,7 +699,7 @@ namespace UNPXeditor
                 GroupNum = UInt16.Parse(XML.GetAttributeValue(xmlNode, "group_num"));
                 Format = Int16.Parse(XML.GetAttributeValue(xmlNode, "format"));
                 ScaleFormat = Int16.Parse(XML.GetAttributeValue(xmlNode, "scale_format"));
-                RawScaleValue = Double.Parse(XML.GetAttributeValue(xmlNode, "scale_value"));
+                RawScaleValue = Double.Parse(XML.GetAttributeValue(xmlNode, "scale_value"), NumberStyles.Float, CultureInfo.InvariantCulture);
                 Units = XML.GetAttributeValue(xmlNode, "tdim");
                 TextID = UInt16.Parse(XML.GetAttributeValue(xmlNode, "text_num"));
                 Checked = UInt16.Parse(XML.GetAttributeValue(xmlNode, "checked"));

@@ -26,7 +26,8 @@ namespace UNPXeditor.Tests {
 			string folder = Files.NewFolder();
 			Files.TextBase(folder);
 			ProgressLog progress = new ProgressLog();
-			UNPXDoc doc = UNPXDoc.CreateFromFile(Files.Unpx(folder), progress);
+			// A parameter that fails before its units are read is only itself invalid.
+			UNPXDoc doc = UNPXDoc.CreateFromFile(Files.Unpx(folder, new[] { "<param co_index=\"1\" co_subindex=\"1\"/>" }), progress);
 			doc.PreferRusLanguage = false;
 
 			Assert.True(doc.IsValid, doc.Error);
@@ -42,6 +43,7 @@ namespace UNPXeditor.Tests {
 			Assert.Equal("0101", At(doc, 0x2002).Value);
 			Assert.Equal("1FFh", At(doc, 0x2003).Value);
 			Assert.Equal("1.5", At(doc, 0x2004).Value);
+			Assert.False(At(doc, 1).IsValid);
 		}
 
 		[Fact]
@@ -125,7 +127,10 @@ namespace UNPXeditor.Tests {
 			try {
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
 				Assert.False(UNPXDoc.CreateFromFile(path).PreferRusLanguage);
-				Assert.True(UNPXDoc.CreateFromFile(Files.Unpx(folder)).PreferRusLanguage);
+				UNPXDoc doc = UNPXDoc.CreateFromFile(Files.Unpx(folder, new[] { Files.Param(0x3100, 0x1000 | 15, 16384, scaleFormat: 0x40, scale: "12.5") }));
+				Assert.True(doc.PreferRusLanguage);
+				// A fractional scale is read as Save writes it, with a point.
+				Assert.Equal("6.25", At(doc, 0x3100).Value);
 			} finally {
 				Thread.CurrentThread.CurrentCulture = culture;
 			}

@@ -17,8 +17,8 @@ namespace UNPXeditor.Tests {
 			return folder;
 		}
 
-		public static string Param(int index, int format, int value, string fullText = "", string engText = "", int textNum = 0, int group = 0, int scaleFormat = 0, string units = "") {
-			return $"<param abs_index=\"0\" co_index=\"{index}\" co_subindex=\"1\" text_num=\"{textNum}\" format=\"{format}\" group_num=\"{group}\" scale_value=\"100\" scale_format=\"{scaleFormat}\" tdim=\"{units}\" FullText=\"{fullText}\" ShortText=\"\" EngText=\"{engText}\" value=\"{value}\" info_value=\"\" checked=\"0\"/>";
+		public static string Param(int index, int format, int value, string fullText = "", string engText = "", int textNum = 0, int group = 0, int scaleFormat = 0, string units = "", string scale = "100") {
+			return $"<param abs_index=\"0\" co_index=\"{index}\" co_subindex=\"1\" text_num=\"{textNum}\" format=\"{format}\" group_num=\"{group}\" scale_value=\"{scale}\" scale_format=\"{scaleFormat}\" tdim=\"{units}\" FullText=\"{fullText}\" ShortText=\"\" EngText=\"{engText}\" value=\"{value}\" info_value=\"\" checked=\"0\"/>";
 		}
 
 		// 2534.01 names groups enum 7, 2600.01 holds the vendor token; then an enum bit field

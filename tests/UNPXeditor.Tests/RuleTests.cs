@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Xml.Linq;
 using Lib;
 using COTextBase;
@@ -17,6 +19,21 @@ namespace UNPXeditor.Tests {
 			double result;
 			Assert.True(Converter.TryStringToDouble(text, out result));
 			Assert.Equal(expected, result);
+		}
+
+		[Theory]
+		[InlineData("en-US", "1,5")]
+		[InlineData("de-DE", "1.5")]
+		public void ConverterTakesEitherMarkAsDecimalNotAsGroup(string culture, string text) {
+			CultureInfo current = Thread.CurrentThread.CurrentCulture;
+			try {
+				Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
+				double result;
+				Assert.True(Converter.TryStringToDouble(text, out result));
+				Assert.Equal(1.5, result);
+			} finally {
+				Thread.CurrentThread.CurrentCulture = current;
+			}
 		}
 
 		[Fact]
