@@ -40,7 +40,7 @@ namespace UNPXeditor {
                 string pathToOpen = e.Args[0];
                 // Relative paths resolve against the current directory.
                 if (!System.IO.Path.IsPathRooted(pathToOpen))
-                    pathToOpen = System.IO.Path.GetFullPath(System.IO.Path.Combine(Environment.CurrentDirectory, pathToOpen));
+                    pathToOpen = System.IO.Path.GetFullPath(pathToOpen);
                 (MainWindow as MainWindow).LoadFileAsync(pathToOpen);
             }
         }
