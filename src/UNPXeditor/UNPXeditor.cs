@@ -488,13 +488,13 @@ namespace UNPXeditor
                     {
                         if (FormatSpec.BitsRepresentation == BitsRepresentation.ENUM)
                         {
-                            int v1;
+                            int ival;
                             // A plain number is taken as the raw value first. Otherwise a text
                             // that matches any of the four names of an item, ignoring case,
                             // selects that item's position in the list as the raw value.
-                            if (Int32.TryParse(value, out v1))
+                            if (Int32.TryParse(value, out ival))
                             {
-                                RawValue = v1;
+                                RawValue = ival;
                                 return;
                             }
                             if (TextBase != null)
@@ -521,73 +521,73 @@ namespace UNPXeditor
                         }
                         else if (FormatSpec.BitsRepresentation == BitsRepresentation.BINARY)
                         {
-                            ulong v2;
+                            ulong uval;
                             // In binary mode binary is tried before decimal, so "10" means 2. In
                             // decimal mode decimal is tried first, so the same "10" means 10.
-                            if (Converter.TryBinToUInt64(value, out v2))
+                            if (Converter.TryBinToUInt64(value, out uval))
                             {
                                 // The cast keeps only the low 32 bits of the parsed number, and
                                 // the setter then clamps the result to the field width.
-                                RawValue = (int)v2;
+                                RawValue = (int)uval;
                                 return;
                             }
                             else
                             {
-                                int v3;
-                                if (Int32.TryParse(value, out v3))
+                                int ival;
+                                if (Int32.TryParse(value, out ival))
                                 {
-                                    RawValue = v3;
+                                    RawValue = ival;
                                     return;
                                 }
-                                else if (Converter.TryHexToUInt64(value, out v2))
+                                else if (Converter.TryHexToUInt64(value, out uval))
                                 {
-                                    RawValue = (int)v2;
+                                    RawValue = (int)uval;
                                     return;
                                 }
                             }
                         }
                         else if (FormatSpec.BitsRepresentation == BitsRepresentation.DECIMAL)
                         {
-                            int v4;
-                            if (Int32.TryParse(value, out v4))
+                            int ival;
+                            if (Int32.TryParse(value, out ival))
                             {
-                                RawValue = v4;
+                                RawValue = ival;
                                 return;
                             }
                             else
                             {
-                                ulong v5;
-                                if (Converter.TryBinToUInt64(value, out v5))
+                                ulong uval;
+                                if (Converter.TryBinToUInt64(value, out uval))
                                 {
-                                    RawValue = (int)v5;
+                                    RawValue = (int)uval;
                                     return;
                                 }
-                                else if (Converter.TryHexToUInt64(value, out v5))
+                                else if (Converter.TryHexToUInt64(value, out uval))
                                 {
-                                    RawValue = (int)v5;
+                                    RawValue = (int)uval;
                                     return;
                                 }
                             }
                         }
                         else if (FormatSpec.BitsRepresentation == BitsRepresentation.HEX)
                         {
-                            ulong v6;
-                            if (Converter.TryHexToUInt64(value, out v6))
+                            ulong uval;
+                            if (Converter.TryHexToUInt64(value, out uval))
                             {
-                                RawValue = (int)v6;
+                                RawValue = (int)uval;
                                 return;
                             }
                             else
                             {
-                                int v7;
-                                if (Int32.TryParse(value, out v7))
+                                int ival;
+                                if (Int32.TryParse(value, out ival))
                                 {
-                                    RawValue = v7;
+                                    RawValue = ival;
                                     return;
                                 }
-                                else if (Converter.TryBinToUInt64(value, out v6))
+                                else if (Converter.TryBinToUInt64(value, out uval))
                                 {
-                                    RawValue = (int)v6;
+                                    RawValue = (int)uval;
                                     return;
                                 }
                             }
