@@ -502,12 +502,12 @@ namespace UNPXeditor
                                 COText txt = TextBase.GetTextByID(TextID);
                                 if (txt != null)
                                 {
-                                    COTextsEnum teg = TextBase.GetEnumByID(txt.EnumID);
-                                    if (teg != null)
+                                    COTextsEnum textsEnum = TextBase.GetEnumByID(txt.EnumID);
+                                    if (textsEnum != null)
                                     {
-                                        for (int i = 0; i < teg.Texts.Count; i++)
+                                        for (int i = 0; i < textsEnum.Texts.Count; i++)
                                         {
-                                            COEnumText et = teg.Texts[i];
+                                            COEnumText et = textsEnum.Texts[i];
                                             if (value.Equals(et.LongRus, StringComparison.CurrentCultureIgnoreCase) || value.Equals(et.LongEng, StringComparison.CurrentCultureIgnoreCase) ||
                                                 value.Equals(et.ShortRus, StringComparison.CurrentCultureIgnoreCase) || value.Equals(et.ShortEng, StringComparison.CurrentCultureIgnoreCase))
                                             {
@@ -634,10 +634,10 @@ namespace UNPXeditor
                         COTextBase.COText txt = TextBase.GetTextByID(TextID);
                         if (txt != null)
                         {
-                            COTextBase.COTextsEnum teg = TextBase.GetEnumByID(txt.EnumID);
-                            if (teg != null && teg.IsValid)
+                            COTextBase.COTextsEnum textsEnum = TextBase.GetEnumByID(txt.EnumID);
+                            if (textsEnum != null && textsEnum.IsValid)
                             {
-                                return new List<string>(from enumText in teg.Texts
+                                return new List<string>(from enumText in textsEnum.Texts
                                                         select enumText.ToString(prefferedTextType));
                             }
                         }
